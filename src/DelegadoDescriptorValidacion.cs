@@ -1,0 +1,5 @@
+namespace Dalrazo.LineaDeComandos
+{
+    public delegate bool DelegadoDescriptorValidacion<T>(T p_valor);
+    public delegate bool DelegadoValidador(object p_valor);
+}
