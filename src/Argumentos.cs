@@ -335,6 +335,7 @@ namespace Dalrazo.LineaDeComandos
                 }
 
             }
+            v_validadores.Reverse();
             return new Definicion(p_parametro, p_descriptor, v_opcional, v_descripcion, v_valorDescripcion, v_validadores.ToArray(), v_conversor);
         }
 
@@ -368,9 +369,9 @@ namespace Dalrazo.LineaDeComandos
             return new DescriptorInt();
         }
 
-        public static DescriptorInt Int64()
+        public static DescriptorLong Int64()
         {
-            return new DescriptorInt();
+            return new DescriptorLong();
         }
 
         public static DescriptorDate Date()

@@ -31,7 +31,7 @@ namespace Dalrazo.LineaDeComandos
 
         public bool Validar(object p_valor)
         {
-            var v_valor = (T)Convert.ChangeType(p_valor, typeof(T));
+            var v_valor = (T)Convert.ChangeType(p_valor, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
             return func(v_valor);
         }
     }

@@ -11,7 +11,7 @@ namespace Dalrazo.LineaDeComandos
     {
         internal static U ObtenerValorAtributo<T, U>(Func<T, U> p_selector)
         {
-            var v_lista = Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(T), false);
+            var v_lista = Assembly.GetEntryAssembly().GetCustomAttributes(typeof(T), false);
             var v_valor =
                 v_lista
                 .OfType<T>()
@@ -22,7 +22,7 @@ namespace Dalrazo.LineaDeComandos
 
         internal static string ObtenerValorAtributo<T>(Func<T, string> p_selector)
         {
-            var v_lista = Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(T), false);
+            var v_lista = Assembly.GetEntryAssembly().GetCustomAttributes(typeof(T), false);
             var v_valor =
                 v_lista
                 .OfType<T>()

@@ -1,0 +1,12 @@
+namespace Dalrazo.LineaDeComandos
+{
+    public interface IDescriptorArgumento
+    {
+    }
+    public interface IDescriptorDefinicion<T> : IDescriptorArgumento
+    {
+    }
+    public interface IDescriptorOpcional
+    {
+    }
+}
