@@ -10,16 +10,16 @@ namespace Dalrazo.LineaDeComandos
     {
         private Dictionary<string, object> valores;
 
-        public static Argumentos Tratar<T>(string[] p_args, T v_definiciones, string p_nombrePrograma, string p_descripcion = null)
+        public static Argumentos Tratar<T>(string[] p_args, T p_definiciones, string p_nombrePrograma, string p_descripcion = null)
         {
-            return Argumentos.Crear(p_descripcion, p_nombrePrograma, p_args, v_definiciones);
+            return Argumentos.Crear(p_descripcion, p_nombrePrograma, p_args, p_definiciones);
         }
 
-        public static Argumentos Tratar<T>(string[] p_args, T v_definiciones, Action<ErrorArgumentosException> p_mostrarErrorArgumentos, string p_nombrePrograma, string p_descripcion = null)
+        public static Argumentos Tratar<T>(string[] p_args, T p_definiciones, Action<ErrorArgumentosException> p_mostrarErrorArgumentos, string p_nombrePrograma, string p_descripcion = null)
         {
             try
             {
-                return Argumentos.Crear(p_descripcion, p_nombrePrograma, p_args, v_definiciones);
+                return Argumentos.Crear(p_descripcion, p_nombrePrograma, p_args, p_definiciones);
             }
             catch (ErrorArgumentosException e)
             {
@@ -37,13 +37,13 @@ namespace Dalrazo.LineaDeComandos
             }
         }
 
-        public static Argumentos Tratar<T>(string[] p_args, T v_definiciones, Action<ErrorArgumentosException> p_mostrarErrorArgumentos)
+        public static Argumentos Tratar<T>(string[] p_args, T p_definiciones, Action<ErrorArgumentosException> p_mostrarErrorArgumentos)
         {
             try
             {
                 string v_descripcion = Utilidades.ObtenerValorAtributo<System.Reflection.AssemblyDescriptionAttribute>(p_atributo => p_atributo.Description);
                 string v_programa = Utilidades.ObtenerValorAtributo<System.Reflection.AssemblyProductAttribute>(p_atributo => p_atributo.Product);
-                return Argumentos.Tratar<T>(p_args, v_definiciones, p_mostrarErrorArgumentos, v_programa, v_descripcion);
+                return Argumentos.Tratar<T>(p_args, p_definiciones, p_mostrarErrorArgumentos, v_programa, v_descripcion);
             }
             catch (Exception e)
             {
@@ -54,9 +54,9 @@ namespace Dalrazo.LineaDeComandos
             }
         }
 
-        public static Argumentos Tratar<T>(string[] p_args, T v_definiciones)
+        public static Argumentos Tratar<T>(string[] p_args, T p_definiciones)
         {
-            return Tratar<T>(p_args, v_definiciones, p_excepcion =>
+            return Tratar<T>(p_args, p_definiciones, p_excepcion =>
             {
                 Console.WriteLine(p_excepcion.Message);
                 Console.WriteLine();
