@@ -13,7 +13,7 @@ namespace Dalrazo.LineaDeComandos
             private set;
         }
 
-        // Para garantizar la interoperabilidad de código, es necesario implementar es constructor de la clase .
+        // Para garantizar la interoperabilidad de código, es necesario implementar este constructor de la clase.
         public ErrorArgumentosException()
         {
         }
